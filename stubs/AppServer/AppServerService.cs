@@ -82,7 +82,8 @@ namespace AppServer
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Call("AS_DataRequest", ProviderName, Data);
-            return Data.Count(item => RowsOf(ProviderName).Contains(item));
+            List<string> rows = RowsOf(ProviderName);
+            return Data.Count(item => rows.Contains(item));
         }
 
         public object AS_GetProviderNames()
