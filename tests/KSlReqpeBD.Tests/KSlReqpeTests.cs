@@ -8,6 +8,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using AppServer;
 using KSlReqpeBD;
 using Xunit;
@@ -46,6 +47,32 @@ namespace KSlReqpeBD.Tests
         void Login()
         {
             Assert.Equal(0, Login("ana", out _, out _));
+        }
+
+        // The channel gives up after 100 ms while the server's log holds each call for 500 ms, so
+        // the answer times out after the server has run the call: it must not be sent again.
+        void CallTimingOut(Action call)
+        {
+            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            ((IContextChannel)typeof(KSlReqpe).GetField("com", hidden).GetValue(client)).OperationTimeout = TimeSpan.FromMilliseconds(100);
+            TextWriter console = Console.Out;
+            Console.SetOut(new SlowWriter());
+            try
+            {
+                Assert.Throws<COMException>(call);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
+        class SlowWriter : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                Thread.Sleep(500);
+            }
         }
 
         void RestartServer()
@@ -87,6 +114,9 @@ namespace KSlReqpeBD.Tests
 
             Assert.Equal(1, client.AS_DataRequest("clientes", new object[] { "ana;1", "otro" }));
             Assert.Equal(0, client.AS_DataRequest("clientes", DBNull.Value));
+
+            CallTimingOut(() => client.AS_ApplyUpdates("pagos", "p1", 0, out _, ref ownerData));
+            Assert.Equal("p1", client.AS_GetRecords("pagos", -1, out recsOut, 0, null, ref parameters, ref ownerData));
         }
 
         [Fact]
@@ -115,6 +145,8 @@ namespace KSlReqpeBD.Tests
 
             Assert.Equal(1, client.EjecutarSQL(new object[] { "" }, out _, out string error));
             Assert.Equal("SQL vacio", error);
+
+            CallTimingOut(() => client.EjecutarSQL(new object[] { "DELETE FROM pagos" }, out _, out _));
         }
 
         [Fact]

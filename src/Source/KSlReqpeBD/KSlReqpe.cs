@@ -94,17 +94,10 @@ namespace KSlReqpeBD
 
 				return arrResult;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException err)
             {
                 this.InicializaServer();
-                arrResult = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (arrResult == null)
-                {
-                    return DBNull.Value;
-                }
-
-                return arrResult;
+                throw new COMException(err.GetType().FullName + Message);
             }
             catch (Exception err)
             {
@@ -553,17 +546,10 @@ namespace KSlReqpeBD
 
                 return intRetVal;
             }
-            catch (TimeoutException)
+            catch (TimeoutException err)
             {
                 this.InicializaServer();
-                object[] arrParamsIN = (object[])pDataIN;
-
-                object[] arrParamsOUT;
-                int intRetVal = this.com.EjecutarSQL(arrParamsIN, out arrParamsOUT, out pStError);
-
-                pDataOUT = arrParamsOUT;
-
-                return intRetVal;
+                throw new COMException(err.GetType().FullName + Message);
             }
             catch (Exception err)
             {
