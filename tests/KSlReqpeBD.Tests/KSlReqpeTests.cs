@@ -53,8 +53,7 @@ namespace KSlReqpeBD.Tests
         // the answer times out after the server has run the call: it must not be sent again.
         void CallTimingOut(Action call)
         {
-            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-            ((IContextChannel)typeof(KSlReqpe).GetField("com", hidden).GetValue(client)).OperationTimeout = TimeSpan.FromMilliseconds(100);
+            ((IContextChannel)Channel(client)).OperationTimeout = TimeSpan.FromMilliseconds(100);
             TextWriter console = Console.Out;
             Console.SetOut(new SlowWriter());
             try
@@ -232,10 +231,17 @@ namespace KSlReqpeBD.Tests
         // breaks), so the test faults it as .NET would.
         static void Fault(KSlReqpe target)
         {
-            const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-            RealProxy proxy = RemotingServices.GetRealProxy(typeof(KSlReqpe).GetField("com", hidden).GetValue(target));
+            RealProxy proxy = RemotingServices.GetRealProxy(Channel(target));
             object channel = proxy.GetType().GetField("channel", hidden).GetValue(proxy);
             typeof(CommunicationObject).GetMethod("Fault", hidden).Invoke(channel, null);
+        }
+
+        const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        // The channel KSlReqpe holds in its private field.
+        static object Channel(KSlReqpe target)
+        {
+            return typeof(KSlReqpe).GetField("com", hidden).GetValue(target);
         }
     }
 }
