@@ -7,7 +7,7 @@ namespace KSlReqpeBD
     [Guid("915B96DC-4836-4EF4-A2C0-D7D4E0E403B0")]
 	public interface IKSlReqpe
 	{
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
 

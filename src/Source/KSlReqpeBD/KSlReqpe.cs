@@ -29,8 +29,8 @@ namespace KSlReqpeBD
         private Object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
         #endregion
 
         #region Interfaces
@@ -39,7 +39,7 @@ namespace KSlReqpeBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);  
+            this.Set_Appserver(g_servidor, g_servicio);  
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -52,12 +52,12 @@ namespace KSlReqpeBD
 
         #region "Set_Appserver"
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_servicio = servicio;
 
-            this.com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;   
+            this.com = new ServiceWrapper<ServiceReference.IAppServerService>(servidor, servicio).Channel;   
         }
 
         #endregion

@@ -3,13 +3,13 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Abre el canal WCF hacia el servicio valueB del servidor de aplicaciones valueA (host:puerto)
+    /// Abre el canal WCF hacia el servicio del servidor de aplicaciones (servidor es host:puerto)
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string servicio)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + servidor + "/" + servicio));
             this.Channel = factory.CreateChannel();
         }
 
