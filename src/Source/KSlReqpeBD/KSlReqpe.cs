@@ -466,9 +466,7 @@ namespace KSlReqpeBD
             {
                 object[] arrParams = (object[])pDataIN;
 
-                int intRetVal = this.com.GenerarRMT(arrParams);
-
-                return intRetVal;
+                return this.com.GenerarRMT(arrParams);
             }
             catch (FaultException err)
             {
