@@ -54,11 +54,17 @@ namespace KSlReqpeBD.Tests
         void CallTimingOut(Action call)
         {
             ((IContextChannel)Channel(client)).OperationTimeout = TimeSpan.FromMilliseconds(100);
+            WithConsole(new SlowWriter(), () => Assert.Throws<COMException>(call));
+        }
+
+        // Runs the call with the console (where the in-process server logs) sent to output.
+        static void WithConsole(TextWriter output, Action call)
+        {
             TextWriter console = Console.Out;
-            Console.SetOut(new SlowWriter());
+            Console.SetOut(output);
             try
             {
-                Assert.Throws<COMException>(call);
+                call();
             }
             finally
             {
@@ -152,17 +158,8 @@ namespace KSlReqpeBD.Tests
         public void ActualizarSalidasReachesTheServerInTheSession()
         {
             Login();
-            TextWriter console = Console.Out;
             var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                client.ActualizarSalidas("NOM001");
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            WithConsole(output, () => client.ActualizarSalidas("NOM001"));
             Assert.Contains("ActualizarSalidas(NOM001, ana)", output.ToString());
         }
 
